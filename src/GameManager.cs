@@ -101,3 +101,7 @@ public class GameManager : MonoBehaviour
         }));
     }
 }
+
+public delegate void UnityEvents();
+
+public delegate bool CustomUpdateDelegate(float timeElapsed);

@@ -2,6 +2,10 @@ using UnityEngine;
 
 namespace ToolScripts.ColliderBridge
 {
+    public delegate void CollisionDelegate(Collision collision);
+
+    public delegate void TriggerDelegate(Collider other);
+
     public class ColliderListener : MonoBehaviour
     {
         public CollisionDelegate onCollisionEnter;

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    /// <summary>Keeps parameters and layer weights; plays no animation.</summary>
+    /// <summary>Keeps parameters and layer weights; plays no clip. Its only motion is rootMotion, a constant
+    /// motion per second in the object's own space that the host gives; while it is set, states are tagged Motion.</summary>
     public class Animator : Behaviour
     {
         private readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
@@ -12,22 +13,23 @@ namespace UnityEngine
         private readonly Dictionary<int, float> _layerWeights = new Dictionary<int, float> { { 0, 1f } };
 
         public bool applyRootMotion;
+        public Vector3 rootMotion;
 
         public float GetFloat(string name) => _floats.TryGetValue(name, out var v) ? v : 0f;
         public void SetFloat(string name, float value) => _floats[name] = value;
         public bool GetBool(string name) => _bools.TryGetValue(name, out var v) && v;
         public void SetBool(string name, bool value) => _bools[name] = value;
         public void SetTrigger(string name) => _triggers.Add(name);
-        public bool IsTriggerSet(string name) => _triggers.Contains(name);
         public float GetLayerWeight(int layerIndex) => _layerWeights.TryGetValue(layerIndex, out var v) ? v : 0f;
         public void SetLayerWeight(int layerIndex, float weight) => _layerWeights[layerIndex] = weight;
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
-        public void ApplyBuiltinRootMotion() { }
+        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo { motion = rootMotion != Vector3.zero };
+        public void ApplyBuiltinRootMotion() => transform.position += transform.rotation * rootMotion * Time.deltaTime;
     }
 
     public struct AnimatorStateInfo
     {
-        public bool IsTag(string tag) => false;
+        internal bool motion;
+        public bool IsTag(string tag) => motion && tag == "Motion";
     }
 
     public class Camera : Behaviour

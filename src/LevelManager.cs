@@ -109,7 +109,6 @@ public class LevelManager : MonoBehaviour
             stage.SetPositionAndRotation(ref currentPosition, ref currentDirection);
             stage.name = "Initial Stage";
             _stages.Add(stage);
-            TotalLevelLength += stage.StageLength;
         }
 
         // The level end object sits slightly below and ahead of the path's end point.

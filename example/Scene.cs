@@ -263,7 +263,8 @@ public class Scene
                 return Frame(null);
             case "hit":
                 if (!stage.obstacle) return Frame("no obstacle on this stage");
-                var velocity = player.transform.forward * GamePlayManager.Instance.speed;
+                // The obstacle's velocity relative to the runner, which runs into it.
+                var velocity = -player.transform.forward * GamePlayManager.Instance.speed;
                 player.SendMessage("OnCollisionEnter",
                     new Collision(stage.obstacle.GetComponent<Collider>(), velocity, stage.obstacle.transform.position));
                 return Frame(null);

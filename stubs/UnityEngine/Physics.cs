@@ -67,7 +67,6 @@ namespace UnityEngine
     public struct ContactPoint
     {
         public Vector3 point;
-        public Vector3 normal;
     }
 
     /// <summary>What the host hands to OnCollisionEnter: the other collider, the relative velocity and the contact.</summary>
@@ -79,7 +78,7 @@ namespace UnityEngine
         {
             this.collider = collider;
             this.relativeVelocity = relativeVelocity;
-            _contact = new ContactPoint { point = contactPoint, normal = (contactPoint - collider.transform.position).normalized };
+            _contact = new ContactPoint { point = contactPoint };
         }
 
         public Collider collider { get; }

@@ -170,6 +170,7 @@ public class GameJobTests
         Assert.Contains("Haptic: Failure", log);
         Assert.False(Gpm.isGameStarted || pelvis.isKinematic);
         Assert.InRange(pelvis.velocity.magnitude, 14.5f, 15.5f); // the hit's force, clamped to 15
+        Assert.True(Vector3.Dot(pelvis.velocity, scene.player.transform.forward) < 0); // away from the obstacle ahead
         var distance = Lm.CurrentStage.CurrentDistance;
         Do(scene, "hold 10", "release");
         Assert.Equal(distance, Lm.CurrentStage.CurrentDistance);

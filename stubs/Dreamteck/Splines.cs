@@ -18,7 +18,7 @@ namespace Dreamteck.Splines
     {
         public enum Type { CatmullRom, Linear }
 
-        public enum Direction { Forward = 1, Backward = -1 }
+        public enum Direction { Forward = 1 }
     }
 
     public struct SplineResult

@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         public float time, value, inTangent, outTangent;
 
-        public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = 0f; outTangent = 0f; }
         public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
     }
 
@@ -26,17 +25,6 @@ namespace UnityEngine
                 if (value != null) list.AddRange(value);
                 list.Sort((p, q) => p.time.CompareTo(q.time));
             }
-        }
-
-        public int length => list.Count;
-
-        public int AddKey(float time, float value)
-        {
-            int i = 0;
-            while (i < list.Count && list[i].time < time) i++;
-            if (i < list.Count && list[i].time == time) return -1;
-            list.Insert(i, new Keyframe(time, value));
-            return i;
         }
 
         public float Evaluate(float time)
@@ -60,8 +48,5 @@ namespace UnityEngine
             float s = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
             return new AnimationCurve(new Keyframe(timeStart, valueStart, s, s), new Keyframe(timeEnd, valueEnd, s, s));
         }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) =>
-            new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
     }
 }

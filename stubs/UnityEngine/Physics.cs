@@ -51,7 +51,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
     }
 
     public class CharacterController : Collider
@@ -83,7 +82,6 @@ namespace UnityEngine
 
         public Collider collider { get; }
         public Transform transform => collider.transform;
-        public GameObject gameObject => collider.gameObject;
         public Vector3 relativeVelocity { get; }
         public ContactPoint GetContact(int index) => _contact;
     }

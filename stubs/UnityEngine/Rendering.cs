@@ -17,7 +17,6 @@ namespace UnityEngine
 
         public float GetFloat(string name) => _floats.TryGetValue(name, out var v) ? v : 0f;
         public void SetFloat(string name, float value) => _floats[name] = value;
-        public bool GetBool(string name) => _bools.TryGetValue(name, out var v) && v;
         public void SetBool(string name, bool value) => _bools[name] = value;
         public void SetTrigger(string name) => _triggers.Add(name);
         public float GetLayerWeight(int layerIndex) => _layerWeights.TryGetValue(layerIndex, out var v) ? v : 0f;
@@ -55,7 +54,7 @@ namespace UnityEngine
 
     public enum RenderMode
     {
-        ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace
+        ScreenSpaceOverlay, ScreenSpaceCamera
     }
 
     public class Canvas : Behaviour

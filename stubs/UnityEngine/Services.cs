@@ -15,7 +15,6 @@ namespace UnityEngine
         public static float fixedDeltaTime = DefaultFixedDeltaTime;
         public static int frameCount { get; private set; }
         public static double timeAsDouble { get; private set; }
-        public static float time => (float)timeAsDouble;
         public static float unscaledDeltaTime => Engine.FrameTime;
         public static float deltaTime => inFixedStep ? fixedDeltaTime : Engine.FrameTime * timeScale;
 
@@ -34,7 +33,7 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None, Space, A, R
+        Space, A, R
     }
 
     /// <summary>The host sets the pointer and keys; the edges last one frame.</summary>
@@ -141,6 +140,5 @@ namespace UnityEngine.Serialization
     [AttributeUsage(AttributeTargets.Field)]
     public class FormerlySerializedAsAttribute : Attribute
     {
-        public FormerlySerializedAsAttribute(string oldName) { }
     }
 }

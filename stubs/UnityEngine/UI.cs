@@ -26,7 +26,7 @@ namespace UnityEngine.EventSystems
 {
     public enum EventTriggerType
     {
-        PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick
+        PointerDown
     }
 
     public class BaseEventData

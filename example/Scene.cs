@@ -271,8 +271,7 @@ public class Scene
             case "enter":
                 stage.meshParent.SendMessage("OnTriggerEnter", player.GetComponent<Collider>());
                 return Frame(null);
-            case "click" when words.Length > 1 && Buttons().ContainsKey(words[1]):
-                var button = Buttons()[words[1]];
+            case "click" when words.Length > 1 && Buttons().TryGetValue(words[1], out var button):
                 if (!button.gameObject.activeInHierarchy) return Frame($"{words[1]} is not shown");
                 button.onClick.Invoke();
                 return Frame(null);

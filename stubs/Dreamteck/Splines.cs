@@ -39,7 +39,6 @@ namespace Dreamteck.Splines
         // Arc-length table: _samples[k] is the position at percent k / (count - 1), _lengths[k] the length up to it.
         [NonSerialized] private Vector3[] _samples;
         [NonSerialized] private double[] _lengths;
-        [NonSerialized] private SplinePoint[] _cachedPoints;
         [NonSerialized] private Spline.Type _cachedType;
 
         public SplinePoint[] GetPoints()
@@ -114,29 +113,27 @@ namespace Dreamteck.Splines
             return (float)(LengthAt(to) - LengthAt(from));
         }
 
-        public double Project(Vector3 point, double from = 0.0, double to = 1.0)
+        public double Project(Vector3 point)
         {
-            from = Clamp01(from);
-            to = Clamp01(to);
-            if (to < from || points == null || points.Length < 2)
+            if (points == null || points.Length < 2)
             {
-                return from;
+                return 0.0;
             }
-            int steps = Math.Max(1, (int)Math.Ceiling((to - from) * (points.Length - 1) * SamplesPerSegment));
-            double step = (to - from) / steps;
-            double best = from, bestDist = double.MaxValue, lo = from;
+            int steps = (points.Length - 1) * SamplesPerSegment;
+            double step = 1.0 / steps;
+            double best = 0.0, bestDist = double.MaxValue, lo = 0.0;
             // Coarse pass over the whole range, then repeated finer passes around the best sample.
             for (int pass = 0; pass < 13; pass++)
             {
                 if (pass > 0)
                 {
-                    lo = Math.Max(from, best - step);
-                    step = (Math.Min(to, best + step) - lo) / 8;
+                    lo = Math.Max(0.0, best - step);
+                    step = (Math.Min(1.0, best + step) - lo) / 8;
                     steps = 8;
                 }
                 for (int i = 0; i <= steps; i++)
                 {
-                    double p = Math.Min(to, lo + step * i);
+                    double p = Math.Min(1.0, lo + step * i);
                     double dist = SqrDistance(EvaluatePosition(p), point);
                     if (dist < bestDist)
                     {
@@ -199,14 +196,13 @@ namespace Dreamteck.Splines
             {
                 return false;
             }
-            if (_samples != null && ReferenceEquals(_cachedPoints, points) && _cachedType == type)
+            if (_samples != null && _cachedType == type)
             {
                 return true;
             }
             int count = (points.Length - 1) * SamplesPerSegment + 1;
             _samples = new Vector3[count];
             _lengths = new double[count];
-            _cachedPoints = points;
             _cachedType = type;
             for (int k = 0; k < count; k++)
             {

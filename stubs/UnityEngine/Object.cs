@@ -94,7 +94,7 @@ namespace UnityEngine
 
         private static object CloneValue(object value, Dictionary<object, object> map)
         {
-            if (value == null || value is string || value is Delegate) return value;
+            if (value == null || value is string) return value;
             if (value is Object o) return map.TryGetValue(o, out var mapped) ? mapped : o;
             var type = value.GetType();
             if (type.IsPrimitive || type.IsEnum) return value;
@@ -122,7 +122,6 @@ namespace UnityEngine
     public class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool activeSelfValue = true;
 
         public string tag = "Untagged";
         public Transform transform { get; private set; }
@@ -135,12 +134,12 @@ namespace UnityEngine
             Attach(transform);
         }
 
-        public bool activeSelf { get => activeSelfValue; internal set => activeSelfValue = value; }
-        public bool activeInHierarchy => activeSelfValue && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeSelf { get; internal set; } = true;
+        public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
         {
-            activeSelfValue = value;
+            activeSelf = value;
             Engine.Awaken(this);
         }
 

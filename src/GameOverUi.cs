@@ -24,8 +24,8 @@ public class GameOverUi : UiPanel
         }
         set
         {
-            // Values are kept between 1 and the stage count, so an index of 0 is raised to 1.
-            _selectedStageIndex = Mathf.Clamp(value, 1, GamePlayManager.Instance.stages.Count);
+            // Values are kept between 1 and the level's obstacle stage count (LevelManager.stageCount), so an index of 0 is raised to 1.
+            _selectedStageIndex = Mathf.Clamp(value, 1, LevelManager.Instance.stageCount);
 
             if(stageIndexText)
                 stageIndexText.text = _selectedStageIndex.ToString();

@@ -197,8 +197,8 @@ public class GameJobTests
         }
         Die();
         Assert.Equal("1", Click("down", k + 2)); // bounds: 1 ..
-        Assert.Equal(Gpm.stages.Count.ToString(), Click("up", Gpm.stages.Count + 2)); // .. stage prefab count
-        Assert.Equal(k.ToString(), Click("down", Gpm.stages.Count - k));
+        Assert.Equal(Lm.stageCount.ToString(), Click("up", Gpm.stages.Count + 2)); // .. the level's last obstacle stage
+        Assert.Equal(k.ToString(), Click("down", Lm.stageCount - k));
         scene.Command("click continue");
         Assert.False(scene.gameOverUi.panel.activeSelf);
         Assert.Equal((k, 0f), (Lm.CurrentStageIndex, Lm.CurrentStage.CurrentDistance));

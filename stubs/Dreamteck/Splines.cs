@@ -25,7 +25,6 @@ namespace Dreamteck.Splines
     {
         public Vector3 position;
         public Vector3 direction;
-        public double percent;
     }
 
     public class SplineComputer : MonoBehaviour
@@ -65,7 +64,7 @@ namespace Dreamteck.Splines
         public SplineResult Evaluate(double percent)
         {
             percent = Clamp01(percent);
-            var result = new SplineResult { percent = percent, direction = Vector3.forward };
+            var result = new SplineResult { direction = Vector3.forward };
             int n = points == null ? 0 : points.Length;
             if (n < 2)
             {

@@ -14,17 +14,10 @@ namespace UnityEngine
     {
         private readonly List<Keyframe> list = new List<Keyframe>();
 
-        public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
-
-        public Keyframe[] keys
+        public AnimationCurve(params Keyframe[] keys)
         {
-            get => list.ToArray();
-            set
-            {
-                list.Clear();
-                if (value != null) list.AddRange(value);
-                list.Sort((p, q) => p.time.CompareTo(q.time));
-            }
+            list.AddRange(keys);
+            list.Sort((p, q) => p.time.CompareTo(q.time));
         }
 
         public float Evaluate(float time)

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's animation and rendering components: they keep their values and draw nothing (written for this project).
+// Stand-in for the Unity engine's animation and rendering components (Animator, Camera, Material, Renderer, SpriteRenderer,
+// Canvas, RectTransform) and ScriptableObject: they keep their values and draw nothing (written for this project).
 using System.Collections.Generic;
 
 namespace UnityEngine

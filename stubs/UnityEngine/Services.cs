@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's services: Time, Input, PlayerPrefs (kept in a file), Debug, Screen, Application (written for this project).
+// Stand-in for the Unity engine's services: Time, KeyCode, Input, PlayerPrefs (kept in a file), Debug, Screen, SleepTimeout,
+// Application, and the attributes that the scripts carry (written for this project).
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -29,8 +29,8 @@ public class AnimController : MonoBehaviour
     {
         if (Instance)
         {
-            // The duplicate is destroyed but Instance is still overwritten by this one below.
             Destroy(gameObject);
+            return;
         }
         Instance = this;
 

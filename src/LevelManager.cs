@@ -113,7 +113,7 @@ public class LevelManager : MonoBehaviour
 
         // The level end object sits slightly below and ahead of the path's end point.
         _levelEndObject = Instantiate(levelEndPrefab,
-            currentPosition - Vector3.up * .55f + currentDirection * .6f, Quaternion.Euler(currentDirection),
+            currentPosition - Vector3.up * .55f + currentDirection * .6f, Quaternion.LookRotation(currentDirection),
             transform);
     }
 
@@ -148,7 +148,7 @@ public class LevelManager : MonoBehaviour
         finalStageScript.name = "Final Stage";
         _stages.Add(finalStageScript);
         _levelEndObject = Instantiate(levelEndPrefab,
-            currentPosition - Vector3.up * .55f + currentDirection * .6f, Quaternion.Euler(currentDirection),
+            currentPosition - Vector3.up * .55f + currentDirection * .6f, Quaternion.LookRotation(currentDirection),
             transform);
     }
 

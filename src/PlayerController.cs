@@ -64,6 +64,7 @@ public class PlayerController : MonoBehaviour
     void OnDestroy()
     {
         GamePlayManager.Instance.onPositionChanged -= Move;
+        GamePlayManager.Instance.onTouchEnded -= OnTouchEnded;
     }
 
     private void Move(MovementData movementData)

@@ -57,6 +57,7 @@ public class StageScript : MonoBehaviour
 
     private readonly List<float> _splinePointsDistance = new List<float>();
     private float _stageLength = 0;
+    private bool _fallingRoadSubscribed;
     /// <summary>
     /// The length is cached on first use; a spline of exactly zero length is measured again on
     /// every call.
@@ -155,21 +156,22 @@ public class StageScript : MonoBehaviour
             Mathf.Clamp(CurrentDistance + vDelta, 0, StageLength);
         animationData = GetAnimationDataForDistance(CurrentDistance);
         // Runs only when the player starts from the stage beginning; it snaps the player onto the
-        // spline and subscribes to falling road events.
+        // spline and subscribes to falling road events once.
         if (previousDistance <= Mathf.Epsilon)
         {
             PlayerController.Instance.transform.position = splineComputer.EvaluatePosition(
                 splineComputer.Travel(0, previousDistance));
             var fallingRoadScript = meshParent.GetComponent<FallingRoadScript>();
-            if (fallingRoadScript)
+            if (fallingRoadScript && !_fallingRoadSubscribed)
             {
+                _fallingRoadSubscribed = true;
                 fallingRoadScript.onStageFalled += (falledStage) =>
                 {
                     var currentStage = LevelManager.Instance.CurrentStage;
                     if (currentStage != this)
                         return;
-                    // The player loses if a road piece falls within half a unit ahead of, or
-                    // anywhere behind, the player's position.
+                    // The player loses if a road piece falls ahead of the player's position, or
+                    // less than half a unit behind it.
                     if (falledStage.transform.localPosition.z + .5f > CurrentDistance)
                         GamePlayManager.Instance.GameOver(Vector3.zero, true);
                 };

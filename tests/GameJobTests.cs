@@ -79,6 +79,8 @@ public class GameJobTests
         Assert.Equal(("2", "3"), (scene.gamePlayUi.currentLevelText.text, scene.gamePlayUi.nextLevelText.text));
         Assert.True(scene.gamePlayUi.panel.activeSelf && scene.gamePlayUi.tapToStartTrigger.gameObject.activeSelf);
         Assert.False(scene.gameOverUi.panel.activeSelf || scene.levelCompletedUi.panel.activeSelf || Gpm.isGameStarted);
+        UnityEngine.Object.Instantiate(scene.player); // a second runner awakes and is destroyed
+        Assert.Same(scene.player.GetComponent<AnimController>(), AnimController.Instance);
     }
 
     [Fact]
@@ -219,6 +221,7 @@ public class GameJobTests
         var road = Lm.CurrentStage.meshParent.transform;
         var parts = Enumerable.Range(0, road.childCount).Select(i => road.GetChild(i)).ToArray();
         Do(scene, "tap", "hold 20", "release", "enter");
+        Assert.Single(road.GetComponent<FallingRoadScript>().onStageFalled.GetInvocationList()); // held at distance 0 for frames
         Assert.True(Gpm.isGameStarted);
         Assert.True(parts[3].GetComponent<Shake>().IsActive);
         HoldUntil(scene, () => parts[3].localPosition.y < -.1f, "wait 1");

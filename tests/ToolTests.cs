@@ -111,6 +111,11 @@ public class ToolTests
         Near(Vector3.zero, ping.transform.localPosition);
         Engine.Frames(126);
         Assert.Equal(45, turn.currentValue.y, 1); // 0..90 has become 360..450, modulo 360
+        var finished = 0;
+        ping.onAnimationFinished += () => finished++;
+        ping.ResetAnimation(); // on the way back
+        Engine.Frames(30);
+        Assert.Equal(0, finished);
     }
 
     [Fact]
@@ -148,6 +153,7 @@ public class ToolTests
         parent.localScale = Vector3.one * 2;
         var move = Data(Move, Vector3.right, parent);
         var turn = Data(Rotate, Vector3.up * 40, parent);
+        turn.transform = move.transform; // one body for both
         Anim(Once, move, turn).animatePhysics = true;
         var x = 0f;
         Engine.Frames(25);
@@ -171,10 +177,11 @@ public class ToolTests
         var log = new List<int>();
         anim.OnAnimationStep(.5f, i => log.Add(i));
         anim.OnAnimationStep(.5f, i => log.Add(10 + i));
+        anim.OnAnimationStep(1, i => log.Add(20 + i));
         Engine.Frames(32);
         Assert.Equal(new[] { 0, 10 }, log);
         Engine.Frames(100);
-        Assert.Equal(new[] { 0, 10, 1, 11 }, log);
+        Assert.Equal(new[] { 0, 10, 1, 11, 20, 21 }, log);
     }
 
     [Fact]
@@ -215,6 +222,10 @@ public class ToolTests
         Assert.True(shake.IsActive);
         shake.StopShaking();
         Assert.True(!shake.IsActive && Off() < 1e-5f);
+        shake.transform.localPosition = rest = Vector3.zero;
+        shake.ShakeTrigger(.2f);
+        Engine.Frame();
+        Assert.Equal(.2f, Off(), 4);
     }
 
     [Fact]

@@ -152,9 +152,11 @@ namespace ToolScripts
 
             if (animatePhysics)
             {
-                // Adds a kinematic Rigidbody without gravity, so Position and Rotation writes go
-                // through MovePosition and MoveRotation.
-                _rigidbody = transform.gameObject.AddComponent<Rigidbody>();
+                // Uses the transform's Rigidbody, or adds one, as kinematic without gravity, so
+                // Position and Rotation writes go through MovePosition and MoveRotation.
+                _rigidbody = transform.GetComponent<Rigidbody>();
+                if (!_rigidbody)
+                    _rigidbody = transform.gameObject.AddComponent<Rigidbody>();
                 _rigidbody.useGravity = false;
                 _rigidbody.isKinematic = true;
             }
@@ -201,8 +203,8 @@ namespace ToolScripts
 
         /// <summary>
         /// Started waits delayOnStart holding curve(0), Running moves time toward destAnimTime (0
-        /// or 1), and Finished waits delayOnFinish holding curve(1). Returns normalized time, or 0
-        /// while a delay is counting.
+        /// or 1), and Finished waits delayOnFinish holding curve(1), with Once for good. Returns
+        /// normalized time, or 0 while a delay is counting.
         /// </summary>
         public float UpdateAnimTime(float timeDelta)
         {
@@ -222,7 +224,7 @@ namespace ToolScripts
             }
             else if(_animState == AnimState.Finished)
             {
-                if (_currentDelayTime < delayOnFinish)
+                if (_currentDelayTime < delayOnFinish || _baseScript.loopType == LoopType.Once)
                 {
                     _currentDelayTime += timeDelta;
                     UpdateAnimation(_baseScript.animationCurve.Evaluate(1));
@@ -251,6 +253,7 @@ namespace ToolScripts
         public void ResetAnimation()
         {
             _animTime = 0;
+            destAnimTime = 1;
             _currentDelayTime = 0;
             _animState = AnimState.Started;
             
@@ -258,15 +261,17 @@ namespace ToolScripts
         }
         
         /// <summary>
-        /// With Once nothing changes here, so each later tick lands on the end again and repeats
-        /// this call.
+        /// With Once the animation stays Finished, holding its end until ResetAnimation.
         /// </summary>
         private void FinishAnimation()
         {
             onAnimationFinished?.Invoke();
             
             if (_baseScript.loopType == LoopType.Once)
+            {
+                _animState = AnimState.Finished;
                 return;
+            }
             
             if (_baseScript.loopType == LoopType.PingPong)
             {

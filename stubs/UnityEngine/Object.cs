@@ -153,6 +153,7 @@ namespace UnityEngine
 
         public Component AddComponent(Type type)
         {
+            if (type == typeof(Rigidbody) && GetComponent<Rigidbody>()) return null; // one body an object, as in the engine
             var component = (Component)Activator.CreateInstance(type);
             Attach(component);
             Engine.Awaken(this);

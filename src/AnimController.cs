@@ -91,9 +91,9 @@ public class AnimController : MonoBehaviour
     {
         // Maps how far the target lies off the facing into a Turn value between -1 and 1 whose
         // sign comes from the cross product.
-        var powerDirection = lookPosition - transform.position;
-        var dot = DotVertical(transform.forward, powerDirection);
-        var sign = Vector3.Cross(transform.forward, powerDirection).y > 0 ? 1 : -1;
+        var lookDirection = lookPosition - transform.position;
+        var dot = DotVertical(transform.forward, lookDirection);
+        var sign = Vector3.Cross(transform.forward, lookDirection).y > 0 ? 1 : -1;
         if (sign == -1)
         {
             dot = 1 - dot;

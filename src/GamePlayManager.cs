@@ -211,24 +211,24 @@ public class GamePlayManager : MonoBehaviour
         // player's x scale so the view distance holds when the player is scaled.
         if (stage.cameraFollowRotation)
         {
-            var l_speed = Time.deltaTime * 3f;
+            var lerpSpeed = Time.deltaTime * 3f;
             var destPos = cameraData.positionOffset / playerTransform.localScale.x;
             var destRot = cameraData.rotationOffset;
             cameraParent.transform.localPosition =
-                Vector3.Lerp(cameraParent.transform.localPosition, destPos, l_speed);
+                Vector3.Lerp(cameraParent.transform.localPosition, destPos, lerpSpeed);
             cameraParent.transform.localRotation =
-                Quaternion.Lerp(cameraParent.transform.localRotation, destRot, l_speed);
+                Quaternion.Lerp(cameraParent.transform.localRotation, destRot, lerpSpeed);
         }
         else
         {
-            var l_speed = Time.deltaTime * 5f;
+            var lerpSpeed = Time.deltaTime * 5f;
             // Non-following stages place the camera in world space with the offset turned by the
             // stage's yaw.
             var destPos = playerTransform.transform.position +
                           cameraData.positionOffset.Rotate(stage.Rotation.eulerAngles.y, Vector3.up);
             var destRot = stage.Rotation * cameraData.rotationOffset;
-            cameraParent.transform.position = Vector3.Lerp(cameraParent.transform.position, destPos, l_speed);
-            cameraParent.transform.rotation = Quaternion.Lerp(cameraParent.transform.rotation, destRot, l_speed);
+            cameraParent.transform.position = Vector3.Lerp(cameraParent.transform.position, destPos, lerpSpeed);
+            cameraParent.transform.rotation = Quaternion.Lerp(cameraParent.transform.rotation, destRot, lerpSpeed);
         }
 
         // Field of view eases toward the stage's value every frame regardless of the follow mode.

@@ -165,14 +165,14 @@ public class StageScript : MonoBehaviour
             if (fallingRoadScript && !_fallingRoadSubscribed)
             {
                 _fallingRoadSubscribed = true;
-                fallingRoadScript.onStageFalled += (falledStage) =>
+                fallingRoadScript.onStageFalled += (fallenRoadPart) =>
                 {
                     var currentStage = LevelManager.Instance.CurrentStage;
                     if (currentStage != this)
                         return;
                     // The player loses if a road piece falls ahead of the player's position, or
                     // less than half a unit behind it.
-                    if (falledStage.transform.localPosition.z + .5f > CurrentDistance)
+                    if (fallenRoadPart.transform.localPosition.z + .5f > CurrentDistance)
                         GamePlayManager.Instance.GameOver(Vector3.zero, true);
                 };
             }
@@ -185,10 +185,10 @@ public class StageScript : MonoBehaviour
         {
             var pStartPos = GetSplineResultForDistance(previousDistance);
             var pEndPos = GetSplineResultForDistance(CurrentDistance);
-            var nextAnim = AnimController.Instance.currentAnim;
-            if (nextAnim.moveType == MoveType.run)
+            var currentAnim = AnimController.Instance.currentAnim;
+            if (currentAnim.moveType == MoveType.run)
             {
-                if (nextAnim.isReady)
+                if (currentAnim.isReady)
                 {
                     const float distanceToPath = 40;
                     // The turn target lies 40 frame-steps ahead of the player, clamped to the
@@ -263,19 +263,19 @@ public class StageScript : MonoBehaviour
 
     private int GetPointArea(float distance)
     {
-        var out1 = 0;
+        var pointArea = 0;
         // Returns the index of the segment's first point; a distance before point 1, or past the
         // last point, gives 0.
         for (var i = 1; i < _splinePointsDistance.Count; i++)
         {
             if (_splinePointsDistance[i] >= distance)
             {
-                out1 = i - 1;
+                pointArea = i - 1;
                 break;
             }
         }
 
-        return out1;
+        return pointArea;
     }
 
     public SplineResult GetSplineResultForDistance(float distance) =>

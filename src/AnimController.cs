@@ -167,9 +167,7 @@ public class AnimController : MonoBehaviour
 
         if (Input.GetKeyDown(KeyCode.R))
         {
-            var dis = (Vector3.up + Vector3.left) * 6;
-
-            AddRagdollForce(dis);
+            AddRagdollForce((Vector3.up + Vector3.left) * 6);
         }
 
         if (Input.GetKeyDown(KeyCode.A))

@@ -214,21 +214,21 @@ public class GamePlayManager : MonoBehaviour
             var lerpSpeed = Time.deltaTime * 3f;
             var destPos = cameraData.positionOffset / playerTransform.localScale.x;
             var destRot = cameraData.rotationOffset;
-            cameraParent.transform.localPosition =
-                Vector3.Lerp(cameraParent.transform.localPosition, destPos, lerpSpeed);
-            cameraParent.transform.localRotation =
-                Quaternion.Lerp(cameraParent.transform.localRotation, destRot, lerpSpeed);
+            cameraParent.localPosition =
+                Vector3.Lerp(cameraParent.localPosition, destPos, lerpSpeed);
+            cameraParent.localRotation =
+                Quaternion.Lerp(cameraParent.localRotation, destRot, lerpSpeed);
         }
         else
         {
             var lerpSpeed = Time.deltaTime * 5f;
             // Non-following stages place the camera in world space with the offset turned by the
             // stage's yaw.
-            var destPos = playerTransform.transform.position +
+            var destPos = playerTransform.position +
                           cameraData.positionOffset.Rotate(stage.Rotation.eulerAngles.y, Vector3.up);
             var destRot = stage.Rotation * cameraData.rotationOffset;
-            cameraParent.transform.position = Vector3.Lerp(cameraParent.transform.position, destPos, lerpSpeed);
-            cameraParent.transform.rotation = Quaternion.Lerp(cameraParent.transform.rotation, destRot, lerpSpeed);
+            cameraParent.position = Vector3.Lerp(cameraParent.position, destPos, lerpSpeed);
+            cameraParent.rotation = Quaternion.Lerp(cameraParent.rotation, destRot, lerpSpeed);
         }
 
         // Field of view eases toward the stage's value every frame regardless of the follow mode.

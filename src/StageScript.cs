@@ -114,8 +114,7 @@ public class StageScript : MonoBehaviour
         var splinePoints = splineComputer.GetPoints();
         for (var i = 0; i < splinePoints.Length; i++)
         {
-            var tempsp = splinePoints[i];
-            var pos = tempsp.position.Rotate(rotationAngle, Vector3.up) + currentPosition;
+            var pos = splinePoints[i].position.Rotate(rotationAngle, Vector3.up) + currentPosition;
             newSplinePoints.Add(new SplinePoint(pos));
         }
         transform.position = currentPosition;

@@ -47,7 +47,7 @@ namespace ToolScripts.Explosion3D
                 rigidBody.velocity = Vector3.zero;
                 // The upward bias is 0.6 times gravity's strength: about 5.9 under -9.81, before
                 // multiplying by velocity. VelocityChange ignores mass.
-                rigidBody.AddForce(new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f) + -Physics.gravity.y * .6f, Random.Range(-1f, 1f)) * velocity, ForceMode.VelocityChange);
+                rigidBody.AddForce(new Vector3(Random.Range(-1f, 1f), Random.Range(-1f, 1f) - Physics.gravity.y * .6f, Random.Range(-1f, 1f)) * velocity, ForceMode.VelocityChange);
                 
                 var animatedColor = color;
                 GameManager.Instance.UpdateForSeconds(.5f, timeElapsed =>

@@ -16,7 +16,7 @@ namespace ToolScripts.Extentions
         //List Extensions
         public static T LastItem<T>(this List<T> list)
         {
-            return list[(list.Count - 1)];
+            return list[list.Count - 1];
         }
         
         /// <summary>
